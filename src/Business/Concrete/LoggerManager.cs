@@ -1,0 +1,58 @@
+namespace AlvoDex.Business.Concrete
+{
+    using Model;
+    using Newtonsoft.Json;
+    using RestSharp;
+    using System;
+    using System.Threading.Tasks;
+
+    /// <summary>
+    /// Posts messages as JSON to the collection service. Calls run synchronously, and the response
+    /// content is read but never used.
+    /// </summary>
+    public static class LoggerManager
+    {
+        public static string defaultServiceUrl = "https://collections.example/api/v1";
+
+        public  static void ErrorLog(string errorMessage, string _serviceUrl = null)
+        {
+            if(string.IsNullOrEmpty(_serviceUrl))
+            {
+                _serviceUrl = defaultServiceUrl;
+            }
+            ErrorModel parameters = new ErrorModel { ErrorMessage = errorMessage };
+            var client = new RestClient();
+            // -1 removes the client-side timeout, so an endpoint that never answers blocks the
+            // caller indefinitely.
+            client.Timeout = -1;
+            var request = new RestRequest(_serviceUrl + "/error/error-log-from-app", Method.POST);
+            request.AddHeader("Content-Type", "application/json");
+            string body = JsonConvert.SerializeObject(parameters);
+            request.AddParameter("application/json", body, ParameterType.RequestBody);
+            IRestResponse response = client.Execute(request);
+            string content = response.Content;
+        }
+
+        /// <summary>
+        /// There is no await in this method, so the whole request runs before the returned task
+        /// exists.
+        /// </summary>
+        public async static Task InfoLog(string message, string _serviceUrl = null)
+        {
+            if (string.IsNullOrEmpty(_serviceUrl))
+            {
+                _serviceUrl = defaultServiceUrl;
+            }
+
+            ErrorModel parameters = new ErrorModel { ErrorMessage = message };
+            var client = new RestClient();
+            client.Timeout = -1;
+            var request = new RestRequest( _serviceUrl + "/error/info-log-from-app", Method.POST);
+            request.AddHeader("Content-Type", "application/json");
+            string body = JsonConvert.SerializeObject(parameters);
+            request.AddParameter("application/json", body, ParameterType.RequestBody);
+            IRestResponse response = client.Execute(request);
+            string content = response.Content;
+        }
+    }
+}
