@@ -2,6 +2,7 @@ namespace AlvoDex.Business.Concrete
 {
     using Business.Abstract;
     using Helper;
+    using HelperClasses;
     using Model.ClientModels;
     using Model.Results;
     using Newtonsoft.Json;

@@ -1,0 +1,9 @@
+namespace AlvoDex.Business.Abstract
+{
+    using Model.LogoModel;
+
+    public interface IParameterService
+    {
+        ErpParameterSelectListModel selectErpParameterSelectList();
+    }
+}

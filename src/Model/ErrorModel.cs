@@ -1,0 +1,7 @@
+namespace AlvoDex.Model
+{
+    public class ErrorModel
+    {
+        public string ErrorMessage { get; set; }
+    }
+}

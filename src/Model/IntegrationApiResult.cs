@@ -1,0 +1,8 @@
+namespace AlvoDex.Model
+{
+    public class IntegrationApiResult
+    {
+        public bool isSuccess { get; set; }
+        public string message { get; set; }
+    }
+}

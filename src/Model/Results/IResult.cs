@@ -1,0 +1,8 @@
+namespace AlvoDex.Model.Results
+{
+    public interface IResult
+    {
+        bool isSuccess { get; }
+        string message { get; }
+    }
+}

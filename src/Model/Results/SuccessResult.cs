@@ -1,0 +1,9 @@
+namespace AlvoDex.Model.Results
+{
+    public class SuccessResult : Result
+    {
+        public SuccessResult() : base(true)
+        {
+        }
+    }
+}
