@@ -13,7 +13,7 @@ namespace AlvoDex.Business.Concrete
     /// DekontSerialCodes, the other product fills SpecialCodes and AuthCodes, so two of the four
     /// properties are always left unset.
     /// </summary>
-    internal class ParameterManager : IParameterService
+    public class ParameterManager : IParameterService
     {
         private ISqlOperationService sqlOperationService;
 

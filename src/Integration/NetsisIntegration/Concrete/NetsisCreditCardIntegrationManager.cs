@@ -275,8 +275,8 @@ namespace AlvoDex.Integration.NetsisIntegration.Concrete
                 " TARIH<=@TARIH order by TARIH desc";
             Dictionary<string, object> sqlParams = new Dictionary<string, object>();
             // A missing type number is sent as DBNull.
-            sqlParams.Add("@SIRA", Erpexchangetypeno.HasValue ? (object)Erpexchangetypeno.Value : DBNull.Value);
-            sqlParams.Add("@TARIH", orderDate);
+            sqlParams.Add("SIRA", Erpexchangetypeno.HasValue ? (object)Erpexchangetypeno.Value : DBNull.Value);
+            sqlParams.Add("TARIH", orderDate);
 
 
             ISqlOperationService sqlOperationService = new SqlOperationManager();
