@@ -50,6 +50,8 @@ namespace AlvoDex.Integration.LogoIntegration.Concrete
                         string lastAmountStr = postModel.Lastamount.Replace(",", numDecSelpErpCurrValue).Replace(".", numDecSelpErpCurrValue);
                         double lastAmountVal = (double)decimal.Parse(lastAmountStr);
                         string descText = "Kredi Kartı" + "/" + postModel.Ordercode + "/" + postModel.Customername;
+                        // The description fields are cut to 50 characters.
+                        descText = descText.Length > 50 ? descText.Substring(0, 50) : descText;
 
                         Data slip;
                         Lines lines;
@@ -76,14 +78,14 @@ namespace AlvoDex.Integration.LogoIntegration.Concrete
                         slip.DataFields.FieldByName("NUMBER").Value = "~";
                         slip.DataFields.FieldByName("DATE").Value = postModel.OrderDate.Date;
                         slip.DataFields.FieldByName("DOC_NUMBER").Value = postModel.Ordercode;
-                        slip.DataFields.FieldByName("DESCRIPTION").Value = descText.Length > 50 ? descText.Substring(0, 50) : descText;
+                        slip.DataFields.FieldByName("DESCRIPTION").Value = descText;
 
                         lines.AppendLine();
                         Fields line = lines[lines.Count - 1];
                         line.FieldByName("ARP_CODE").Value = postModel.customerCode;
                         line.FieldByName("BANKACC_CODE").Value = postModel.ErpBankCode;
                         line.FieldByName("DOC_NUMBER").Value = postModel.Ordercode;
-                        line.FieldByName("DESCRIPTION").Value = descText.Length > 50 ? descText.Substring(0, 50) : descText;
+                        line.FieldByName("DESCRIPTION").Value = descText;
                         line.FieldByName("CREDIT").Value = lastAmountVal;
                         line.FieldByName("PROJECT_CODE").Value = postModel.Erpprojectcode;
                         line.FieldByName("SALESMAN_CODE").Value = postModel.Erpsalesmancode;
