@@ -33,7 +33,7 @@ namespace UnityObjects
 
         public Data NewDataObject(DataObjectType dataType)
         {
-            return new Data(dataType);
+            return new Data();
         }
 
         public bool UserLogout()
@@ -50,12 +50,6 @@ namespace UnityObjects
     {
         private static readonly List<Data> posted = new List<Data>();
 
-        public Data(DataObjectType dataType)
-        {
-            DataType = dataType;
-        }
-
-        public DataObjectType DataType { get; }
         public Fields DataFields { get; private set; } = new Fields();
         public int DataReference { get; private set; }
         public int ErrorCode { get; private set; }
