@@ -1,5 +1,6 @@
 using AlvoDex.Business.Concrete;
 using AlvoDex.Model.ClientModels;
+using System.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -60,17 +61,21 @@ namespace AlvoDex.Tests
         }
 
         [Fact]
-        public void SelectSheetPaymentCustomers_LogoFiltersCodesCurrencyAndAmount()
+        public void SelectSheetPaymentCustomers_LogoFiltersCodesCurrencyAndBalance()
         {
             Session.Use("TIGER");
-            var filters = new CustomerSelectModel { code1 = "IST,IZM", currencyType = "53", balanceStart = "600", balanceEnd = "2000" };
+            var filters = new CustomerSelectModel { code1 = "IST,IZM", currencyType = "53", balanceStart = "900", balanceEnd = "1200" };
             var result = new CustomerManager().SelectSheetPaymentCustomers(filters);
             Assert.True(result.isSuccess, result.Data);
             var rows = JArray.Parse(result.Data);
-            Assert.Single(rows);
-            Assert.Equal("120.01.001", rows[0]["customercode"]);
-            Assert.Equal(1000.0, (double)rows[0]["toplam_borc"]);
+            Assert.Equal(2, rows.Count);
+            Assert.All(rows, row => Assert.Equal("120.01.001", row["customercode"]));
+            Assert.All(rows, row => Assert.Equal(1000.0, (double)row["toplam_borc"]));
             Assert.Equal("TIGER", rows[0]["platform"]);
+
+            result = new CustomerManager().SelectSheetPaymentCustomers(new CustomerSelectModel { currencyType = "-1" });
+            Assert.True(result.isSuccess, result.Data);
+            Assert.Equal(3, JArray.Parse(result.Data).Count);
         }
 
         [Fact]
@@ -84,6 +89,10 @@ namespace AlvoDex.Tests
             Assert.Single(rows);
             Assert.Equal("M001", rows[0]["customercode"]);
             Assert.Equal(3500.0, (double)rows[0]["amount"]);
+
+            result = new CustomerManager().SelectSheetPaymentCustomers(new CustomerSelectModel { customerCode = "M001", companyNr = 0, firmNumber = 1 });
+            Assert.True(result.isSuccess, result.Data);
+            Assert.Equal("M001", JArray.Parse(result.Data).Single()["customercode"]);
         }
 
         [Fact]

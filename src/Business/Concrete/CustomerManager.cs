@@ -236,11 +236,11 @@ namespace AlvoDex.Business.Concrete
         /// <summary>
         /// Turns a comma list into quoted SQL literals and doubles any embedded quote. Example:
         /// "A,O'B" becomes "'A','O''B'". Items are not trimmed, so "A, B" gives "'A',' B'". An
-        /// empty string gives "''", and null throws at Split.
+        /// empty string or null gives "''".
         /// </summary>
         public string strConvertToDatabaseString(string query)
         {
-            List<string> splitResult = query.Split(',').ToList();
+            List<string> splitResult = (query ?? "").Split(',').ToList();
 
             for (int i = 0; i < splitResult.Count(); i++)
             {
@@ -328,11 +328,11 @@ namespace AlvoDex.Business.Concrete
                         query.Add("  CS.RAPOR_KODU5 in(" + strConvertToDatabaseString(customerSelectModel.code5) + ") ");
                     }
 
-                    // -1 means no currency filter. Any other text, including an empty one, adds
-                    // the filter below.
-                    if (currencyType != -1)
+                    // -1, or a text where no number parses, means no currency filter.
+                    string currencyList = strConvertToNumberList(customerSelectModel.currencyType);
+                    if (currencyType != -1 && currencyList != "")
                     {
-                        query.Add("  CBAK.DOVIZ_TURU in(" + strConvertToNumberList(customerSelectModel.currencyType) + ") ");
+                        query.Add("  CBAK.DOVIZ_TURU in(" + currencyList + ") ");
                     }
 
                     if (!string.IsNullOrEmpty(customerSelectModel.customerCode))
@@ -451,8 +451,8 @@ namespace AlvoDex.Business.Concrete
                         if ((startBalance > 0 || endBalance > 0) && (startBalance >= 0 && endBalance >= startBalance))
                         {
                             // This comes after the derived table tbl, so it filters its column
-                            // amount, which is CLFLN.AMOUNT.
-                            queryBalance = String.Format(CultureInfo.InvariantCulture, " WHERE amount BETWEEN {0} AND {1}", startBalance, endBalance);
+                            // toplam_borc, the customer's debt balance.
+                            queryBalance = String.Format(CultureInfo.InvariantCulture, " WHERE toplam_borc BETWEEN {0} AND {1}", startBalance, endBalance);
 
                         }
                     }
