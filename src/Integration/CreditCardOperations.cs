@@ -26,8 +26,7 @@ namespace AlvoDex.Integration
             integrationApiModel.ErpFisNo = ErpFisNo;
 
             var client = new RestClient();
-            // -1 lets the request wait without a time limit.
-            client.Timeout = -1;
+            client.Timeout = 10000;
             var request = new RestRequest(serviceUrl + "/integration/afterIntegrationOrder", Method.POST);
 
 
@@ -60,8 +59,8 @@ namespace AlvoDex.Integration
             }
             else
             {
-                // Any other status reports the client's error message.
-                string strResult = response.ErrorMessage;
+                // Any other status reports the client's error message, or else the reply body.
+                string strResult = response.ErrorMessage ?? responseContent;
                 return new ErrorResult(strResult);
             }
         }

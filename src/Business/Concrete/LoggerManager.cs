@@ -7,8 +7,8 @@ namespace AlvoDex.Business.Concrete
     using System.Threading.Tasks;
 
     /// <summary>
-    /// Posts messages as JSON to the collection service. Calls run synchronously, and the response
-    /// content is read but never used.
+    /// Posts messages as JSON to the collection service, each call waiting at most 10 seconds. The
+    /// response content is read but never used.
     /// </summary>
     public static class LoggerManager
     {
@@ -22,9 +22,7 @@ namespace AlvoDex.Business.Concrete
             }
             ErrorModel parameters = new ErrorModel { ErrorMessage = errorMessage };
             var client = new RestClient();
-            // -1 removes the client-side timeout, so an endpoint that never answers blocks the
-            // caller indefinitely.
-            client.Timeout = -1;
+            client.Timeout = 10000;
             var request = new RestRequest(_serviceUrl + "/error/error-log-from-app", Method.POST);
             request.AddHeader("Content-Type", "application/json");
             string body = JsonConvert.SerializeObject(parameters);
@@ -33,10 +31,6 @@ namespace AlvoDex.Business.Concrete
             string content = response.Content;
         }
 
-        /// <summary>
-        /// There is no await in this method, so the whole request runs before the returned task
-        /// exists.
-        /// </summary>
         public async static Task InfoLog(string message, string _serviceUrl = null)
         {
             if (string.IsNullOrEmpty(_serviceUrl))
@@ -46,12 +40,12 @@ namespace AlvoDex.Business.Concrete
 
             ErrorModel parameters = new ErrorModel { ErrorMessage = message };
             var client = new RestClient();
-            client.Timeout = -1;
+            client.Timeout = 10000;
             var request = new RestRequest( _serviceUrl + "/error/info-log-from-app", Method.POST);
             request.AddHeader("Content-Type", "application/json");
             string body = JsonConvert.SerializeObject(parameters);
             request.AddParameter("application/json", body, ParameterType.RequestBody);
-            IRestResponse response = client.Execute(request);
+            IRestResponse response = await client.ExecuteAsync(request);
             string content = response.Content;
         }
     }
