@@ -14,6 +14,7 @@ namespace AlvoDex.Tests
             public string Name { get; set; }
             public int Count { get; set; }
             public int? Level { get; set; }
+            internal string Note { get; set; }
         }
 
         public class Target
@@ -21,13 +22,15 @@ namespace AlvoDex.Tests
             public string Name { get; set; }
             public long Count { get; set; }
             public int Level { get; set; }
+            internal string Note { get; set; }
         }
 
         [Fact]
         public void MapTo_CopiesOnlySameNamedPropertiesOfTheSameType()
         {
-            var target = new Source { Name = "Ayşe", Count = 3, Level = 2 }.CreateMapped<Source, Target>();
+            var target = new Source { Name = "Ayşe", Count = 3, Level = 2, Note = "VIP" }.CreateMapped<Source, Target>();
             Assert.Equal("Ayşe", target.Name);
+            Assert.Equal("VIP", target.Note);
             Assert.Equal(0, target.Count);
             Assert.Equal(2, target.Level);
         }

@@ -48,8 +48,8 @@ namespace AlvoDex.LogoApp.Common
                 // target, which is still returned.
                 foreach (var aProp in common)
                 {
-                    object val = aSource.GetType().GetProperty(aProp.Name).GetValue(aSource, null);
-                    var prop = aTarget.GetType().GetProperty(aProp.Name);
+                    object val = aSource.GetType().GetProperty(aProp.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(aSource, null);
+                    var prop = aTarget.GetType().GetProperty(aProp.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
                     prop.SetValue(aTarget, val, null);
                 }
             }
