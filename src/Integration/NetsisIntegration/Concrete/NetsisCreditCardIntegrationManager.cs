@@ -23,7 +23,8 @@ namespace AlvoDex.Integration.NetsisIntegration.Concrete
         /// </summary>
         public List<IntegrationResultModel> postCreditCart(List<CreditCardPostModel> creditCardPostModel, string accessToken, string serviceUrl)
         {
-            // Every COM object created from this kernel is released in the finally block.
+            // Each Kasa is released once booked; the other COM objects created from this kernel
+            // are released in the finally block.
             Kernel kernel = (Kernel)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("65EB3876-89FF-459F-BF24-02E8DD7F2DB2")));
             Sirket sirket = null;
             Dekont dekont = null;
@@ -146,7 +147,7 @@ namespace AlvoDex.Integration.NetsisIntegration.Concrete
                             // Sira is read after Islem and becomes the ERP document number sent to
                             // the service.
                             erpFisNo = kasa.Sira.ToString(); //sirano
-                            isSuccessIntegration = true;
+                            Marshal.ReleaseComObject(kasa);
                         }
                         else
                         {
@@ -239,6 +240,7 @@ namespace AlvoDex.Integration.NetsisIntegration.Concrete
                     // a space.
                     LoggerManager.ErrorLog(docNo + errorDesc + " " + returnResult, null);
                 }
+                if (dekomas != null) Marshal.ReleaseComObject(dekomas);
                 dekomas = kernel.yeniDekomas(sirket);
 
             }
