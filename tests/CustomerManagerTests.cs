@@ -73,7 +73,7 @@ namespace AlvoDex.Tests
             Assert.All(rows, row => Assert.Equal(1000.0, (double)row["toplam_borc"]));
             Assert.Equal("TIGER", rows[0]["platform"]);
 
-            result = new CustomerManager().SelectSheetPaymentCustomers(new CustomerSelectModel { currencyType = "-1" });
+            result = new CustomerManager().SelectSheetPaymentCustomers(new CustomerSelectModel { currencyType = "-1", department = "all" });
             Assert.True(result.isSuccess, result.Data);
             Assert.Equal(3, JArray.Parse(result.Data).Count);
         }

@@ -431,12 +431,12 @@ namespace AlvoDex.Business.Concrete
                         Params.Add("customerCode", customerSelectModel.customerCode);
                     }
 
-                    if (!string.IsNullOrEmpty(customerSelectModel.department))
+                    if (strConvertToNumberList(customerSelectModel.department) != "")
                     {
                         query.Add("  CLTOT.DEPARTMENT in(" + strConvertToNumberList(customerSelectModel.department) + ") ");
                     }
 
-                    if (!string.IsNullOrEmpty(customerSelectModel.division))
+                    if (strConvertToNumberList(customerSelectModel.division) != "")
                     {
                         query.Add("  CLTOT.DIVISION in(" + strConvertToNumberList(customerSelectModel.division) + ") ");
                     }
