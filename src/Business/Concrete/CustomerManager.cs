@@ -431,14 +431,16 @@ namespace AlvoDex.Business.Concrete
                         Params.Add("customerCode", customerSelectModel.customerCode);
                     }
 
-                    if (strConvertToNumberList(customerSelectModel.department) != "")
+                    string departmentList = strConvertToNumberList(customerSelectModel.department);
+                    if (departmentList != "")
                     {
-                        query.Add("  CLTOT.DEPARTMENT in(" + strConvertToNumberList(customerSelectModel.department) + ") ");
+                        query.Add("  CLTOT.DEPARTMENT in(" + departmentList + ") ");
                     }
 
-                    if (strConvertToNumberList(customerSelectModel.division) != "")
+                    string divisionList = strConvertToNumberList(customerSelectModel.division);
+                    if (divisionList != "")
                     {
-                        query.Add("  CLTOT.DIVISION in(" + strConvertToNumberList(customerSelectModel.division) + ") ");
+                        query.Add("  CLTOT.DIVISION in(" + divisionList + ") ");
                     }
 
 
