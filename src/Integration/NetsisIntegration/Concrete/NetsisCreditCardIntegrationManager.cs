@@ -88,7 +88,7 @@ namespace AlvoDex.Integration.NetsisIntegration.Concrete
                                 }
 
 
-                                //Dekont açýklamasý doldurma iþlemleri
+                                //Dekont açıklaması doldurma işlemleri
 
                                 var splitOrder = postModel.Ordercode.Split('_');
                                 // Ordercode needs an underscore; without one this index fails and
@@ -110,14 +110,14 @@ namespace AlvoDex.Integration.NetsisIntegration.Concrete
                         // Dekomas path.
                         if (postModel.ErpSyncType == (int)LogoErpIntegrationType.CashAndCart)
                         {
-                            //Kasa Fiþi
+                            //Kasa Fişi
                             Kasa kasa = kernel.yeniKasa(sirket);
                             // Cut to 15 characters, so two order codes sharing their first 15
                             // characters get the same Fisno.
                             kasa.Fisno = postModel.Ordercode.Length > 15 ? postModel.Ordercode.Substring(0, 15) : postModel.Ordercode; // POS ordercode
                             kasa.Kod = postModel.customerCode;
                             kasa.Tarih = postModel.OrderDate.Date;
-                            kasa.KsMas_Kod = postModel.ErpBankCode; //POS Banka Kasa Kodu Eþleþtirme Ekranýndaki BankaKASA Kodu         
+                            kasa.KsMas_Kod = postModel.ErpBankCode; //POS Banka Kasa Kodu Eşleştirme Ekranındaki BankaKASA Kodu         
                             kasa.Rapor_Kodu2 = "";
                             // Both description fields are cut to 50 characters.
                             kasa.Aciklama = descText.Length > 50 ? descText.Substring(0, 50) : descText;
@@ -137,7 +137,7 @@ namespace AlvoDex.Integration.NetsisIntegration.Concrete
                             kasa.Proje_Kodu = postModel.Erpprojectcode;
                             kasa.IO = "G";
                             kasa.Tip = "C";
-                            kasa.OnayTipi = "A"; // Tamamlý müþteri 
+                            kasa.OnayTipi = "A"; // Tamamlı müşteri 
                             kasa.Cari_Muh = "C";
 
                             //FORCE UPDATE ID
@@ -174,7 +174,7 @@ namespace AlvoDex.Integration.NetsisIntegration.Concrete
                             dekont.B_A = "A";
                             dekont.Kod = postModel.customerCode;
                             dekont.C_M = "C";
-                            dekont.OnayTipi = "A"; // Tamamlý
+                            dekont.OnayTipi = "A"; // Tamamlı
                             dekont.Proje_Kodu = postModel.Erpprojectcode;
                             dekont.Referans = postModel.Erpreferencecode;
                             dekont.ValorTrh = postModel.OrderDate.Date;
@@ -202,10 +202,10 @@ namespace AlvoDex.Integration.NetsisIntegration.Concrete
                                 dekont.DovTL = "D";
                             }
                             dekont.B_A = "B";
-                            dekont.OnayTipi = "A"; // Tamamlý
+                            dekont.OnayTipi = "A"; // Tamamlı
                             dekont.Kdv_Dahil = "H";
                             dekont.Yedek1 = "H";
-                            dekont.Kod = postModel.ErpBankCode; //POS Banka Kasa Kodu Eþleþtirme Ekranýndaki BankaKASA Kodu                                               
+                            dekont.Kod = postModel.ErpBankCode; //POS Banka Kasa Kodu Eşleştirme Ekranındaki BankaKASA Kodu                                               
                             dekont.C_M = postModel.Isbanktoaccount == true ? "M" : "B";
                             dekont.ValorTrh = postModel.OrderDate.Date;
                             dekont.Tarih = postModel.OrderDate;
