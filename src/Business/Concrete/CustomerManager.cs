@@ -416,13 +416,13 @@ namespace AlvoDex.Business.Concrete
                     // both codes.
                     if (currencyType > 0)
                     {
-                        string selectCurrendyType = customerSelectModel.currencyType;
-                        if (selectCurrendyType == "53" || selectCurrendyType == "0")
+                        string selectCurrencyType = customerSelectModel.currencyType;
+                        if (selectCurrencyType == "53" || selectCurrencyType == "0")
                         {
-                            selectCurrendyType = "53, 0";
+                            selectCurrencyType = "53, 0";
                         }
 
-                        query.Add("  CLFLN.TRCURR in(" + selectCurrendyType + ") ");
+                        query.Add("  CLFLN.TRCURR in(" + selectCurrencyType + ") ");
                     }
 
                     if (!string.IsNullOrEmpty(customerSelectModel.customerCode))

@@ -17,12 +17,12 @@ namespace AlvoDex.LogoApp.Common
             return string.Empty;
         }
 
-        public static T DeSerialize(string xml)
+        public static T DeSerialize(string json)
         {
             try
             {
                 // Malformed input yields default(T) rather than an exception.
-                return JsonConvert.DeserializeObject<T>(xml, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
+                return JsonConvert.DeserializeObject<T>(json, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
             }
             catch (Exception)
             { }

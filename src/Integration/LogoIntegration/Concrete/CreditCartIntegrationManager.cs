@@ -46,8 +46,8 @@ namespace AlvoDex.Integration.LogoIntegration.Concrete
                     {
                         // Both ',' and '.' become the current culture's decimal separator, as in
                         // the Netsis booking.
-                        string numDecSelpErpCurrValue = System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
-                        string lastAmountStr = postModel.Lastamount.Replace(",", numDecSelpErpCurrValue).Replace(".", numDecSelpErpCurrValue);
+                        string decimalSeparator = System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
+                        string lastAmountStr = postModel.Lastamount.Replace(",", decimalSeparator).Replace(".", decimalSeparator);
                         double lastAmountVal = (double)decimal.Parse(lastAmountStr);
                         string descText = "Kredi Kartı" + "/" + postModel.Ordercode + "/" + postModel.Customername;
                         // The description fields are cut to 50 characters.

@@ -38,8 +38,8 @@ namespace AlvoDex.Integration.NetsisIntegration.Concrete
                 // order id and books nothing.
                 sirket = kernel.yeniSirket(TVTTipi.vtMSSQL, Userconfig.Company, "TEMELSET", "", Userconfig.Username, Userconfig.UserPass, Userconfig.Branch);
                 AppHelper appHelper = new AppHelper();
-                string networkConn = appHelper.GetNetsisTrustedUpkey();
-                kernel.HashCode = networkConn;
+                string trustedUpkey = appHelper.GetNetsisTrustedUpkey();
+                kernel.HashCode = trustedUpkey;
 
                 foreach (CreditCardPostModel postModel in creditCardPostModel)
                 {
@@ -48,18 +48,18 @@ namespace AlvoDex.Integration.NetsisIntegration.Concrete
                     string returnResult = "";
                     string erpFisNo = "";
                     bool isSuccessIntegration = false;
-                    int integrationCodeCount = 0;
+                    int dekontNo = 0;
 
                     // Errors in this block, including parse, split and exchange rate failures, are
                     // caught per payment and become that payment's error text.
                     try
                     {
                         //Döviz ise
-                        string numDecSelpErpCurrValue = System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
+                        string decimalSeparator = System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
                         // Both ',' and '.' become the current culture's decimal separator, so the
                         // amount must carry no thousands separator: "12.50" and "12,50" both parse
                         // as 12.5.
-                        string lastAmountStr = postModel.Lastamount.Replace(",", numDecSelpErpCurrValue).Replace(".", numDecSelpErpCurrValue);
+                        string lastAmountStr = postModel.Lastamount.Replace(",", decimalSeparator).Replace(".", decimalSeparator);
                         decimal lastAmountVal = decimal.Parse(lastAmountStr);
                         string descText = "Kredi Kartı" + "/" + postModel.Ordercode + "/" + postModel.Customername;
                         double erpCurrValue = 0;
@@ -75,16 +75,16 @@ namespace AlvoDex.Integration.NetsisIntegration.Concrete
                             else
                             {
                                 var exchange = Convert.ToDouble(exchangeRateResult.Data);
-                                decimal erpCurrExchRateGlobal = Convert.ToDecimal(exchange);
+                                decimal exchangeRate = Convert.ToDecimal(exchange);
                                 // Rates above 1 divide and others multiply: 1000 at rate 25 gives
                                 // 40, and 1000 at rate 0.04 also gives 40.
-                                if (erpCurrExchRateGlobal > 1)
+                                if (exchangeRate > 1)
                                 {
-                                    erpCurrValue = (double)(lastAmountVal / erpCurrExchRateGlobal);
+                                    erpCurrValue = (double)(lastAmountVal / exchangeRate);
                                 }
                                 else
                                 {
-                                    erpCurrValue = (double)(lastAmountVal * erpCurrExchRateGlobal);
+                                    erpCurrValue = (double)(lastAmountVal * exchangeRate);
                                 }
 
 
@@ -98,9 +98,9 @@ namespace AlvoDex.Integration.NetsisIntegration.Concrete
                                 // Room left for the customer name in a 50-character description:
                                 // "POS/123/x40.00USD" is 17 characters, leaving 33. A negative
                                 // result makes Substring throw and fails the payment.
-                                var cAmountLen = 50 - ("POS/" + fNO + "/" + "x" + erpCurrValStr + postModel.Erpexchangesymbol).Length;
-                                var cStr = postModel.Customername.Length > cAmountLen ? postModel.Customername.Substring(0, cAmountLen) : postModel.Customername;
-                                descText = "POS/" + fNO + "/" + cStr + "x" + erpCurrValStr + postModel.Erpexchangesymbol;
+                                var customerNameLength = 50 - ("POS/" + fNO + "/" + "x" + erpCurrValStr + postModel.Erpexchangesymbol).Length;
+                                var customerName = postModel.Customername.Length > customerNameLength ? postModel.Customername.Substring(0, customerNameLength) : postModel.Customername;
+                                descText = "POS/" + fNO + "/" + customerName + "x" + erpCurrValStr + postModel.Erpexchangesymbol;
                             }
 
                         }
@@ -121,8 +121,8 @@ namespace AlvoDex.Integration.NetsisIntegration.Concrete
                             kasa.Rapor_Kodu2 = "";
                             // Both description fields are cut to 50 characters.
                             kasa.Aciklama = descText.Length > 50 ? descText.Substring(0, 50) : descText;
-                            string bankVatTxt = "TAH.F_NO:" + postModel.Ordercode;
-                            kasa.BankaYevmiyeAciklama = bankVatTxt.Length > 50 ? bankVatTxt.Substring(0, 50) : bankVatTxt;
+                            string bankJournalText = "TAH.F_NO:" + postModel.Ordercode;
+                            kasa.BankaYevmiyeAciklama = bankJournalText.Length > 50 ? bankJournalText.Substring(0, 50) : bankJournalText;
                             kasa.Plasiyer_Kodu = postModel.Erpsalesmancode;
                             kasa.ReferansKodu = postModel.Erpreferencecode;
                             kasa.Tutar = (double)lastAmountVal;
@@ -154,13 +154,13 @@ namespace AlvoDex.Integration.NetsisIntegration.Concrete
                             dekomas = kernel.yeniDekomas(sirket);
                             // The next number of the document series; it becomes the first line's
                             // Dekont_No and is reported as DocumentId.
-                            integrationCodeCount = dekomas.YeniNumaraAl(postModel.Erpdocumentserialcode);
+                            dekontNo = dekomas.YeniNumaraAl(postModel.Erpdocumentserialcode);
                             dekomas.Seri_No = postModel.Erpdocumentserialcode;
                             dekomas.OtoVadeGunu = false;
                             // First line, keyed by the customer code, with B_A "A".
                             dekont = dekomas.KalemEkle(TDekontTip.dekCari);
 
-                            dekont.Dekont_No = integrationCodeCount;
+                            dekont.Dekont_No = dekontNo;
                             dekont.Tutar = (double)lastAmountVal;
                             // "T" unless the payment is in foreign currency; then DovTL becomes
                             // "D" and DOVTUT and DOVTIP carry the converted amount and type.
@@ -235,7 +235,7 @@ namespace AlvoDex.Integration.NetsisIntegration.Concrete
                     // Every payment is reported with its orderId, whether booking succeeded or
                     // not.
                     IResult updPosApi = CreditCardOperations.updateIntegrationFromApi(postModel.orderId, accessToken, serviceUrl, isSuccessIntegration, erpFisNo, returnResult, docNo, errorDesc, "");
-                    resultModels.Add(new IntegrationResultModel { ErrorCode = docNo, ErrorDesc = errorDesc + " " + returnResult, IsSuccess = isSuccessIntegration, ReturnResult = erpFisNo, DocumentId = integrationCodeCount.ToString() });
+                    resultModels.Add(new IntegrationResultModel { ErrorCode = docNo, ErrorDesc = errorDesc + " " + returnResult, IsSuccess = isSuccessIntegration, ReturnResult = erpFisNo, DocumentId = dekontNo.ToString() });
                     // Logged for every payment, including successful ones, where the text is just
                     // a space.
                     LoggerManager.ErrorLog(docNo + errorDesc + " " + returnResult, null);
