@@ -464,7 +464,7 @@ namespace AlvoDex.Business.Concrete
                     // raised and caught below. It is padded to two digits, so "3" becomes "03", as
                     // in LG_007_03_CLFLINE.
                     byte period = Byte.Parse(userConfig.CurrentPeriod);
-                    string periodNo = String.Format("{0}", period.ToString("00"));
+                    string periodNo = period.ToString("00");
                     string queryTemp = "";
                     if (query.Count > 0)
                     {

@@ -7,8 +7,8 @@ namespace AlvoDex.Business.Concrete
     using System.Threading.Tasks;
 
     /// <summary>
-    /// Posts messages as JSON to the collection service, each call waiting at most 10 seconds. The
-    /// response content is read but never used.
+    /// Posts messages as JSON to the collection service, each call waiting at most 10 seconds; the
+    /// response is not read.
     /// </summary>
     public static class LoggerManager
     {
@@ -27,8 +27,7 @@ namespace AlvoDex.Business.Concrete
             request.AddHeader("Content-Type", "application/json");
             string body = JsonConvert.SerializeObject(parameters);
             request.AddParameter("application/json", body, ParameterType.RequestBody);
-            IRestResponse response = client.Execute(request);
-            string content = response.Content;
+            client.Execute(request);
         }
 
         public async static Task InfoLog(string message, string _serviceUrl = null)
@@ -45,8 +44,7 @@ namespace AlvoDex.Business.Concrete
             request.AddHeader("Content-Type", "application/json");
             string body = JsonConvert.SerializeObject(parameters);
             request.AddParameter("application/json", body, ParameterType.RequestBody);
-            IRestResponse response = await client.ExecuteAsync(request);
-            string content = response.Content;
+            await client.ExecuteAsync(request);
         }
     }
 }

@@ -28,13 +28,11 @@ namespace AlvoDex.LogoApp.Common
                 // the same type here.
                 var sourceProps = typeof(TSource).GetProperties(
                         BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                        .Cast<PropertyInfo>()
                         .Where(aProp => aProp.CanRead)
                         .Select(aProp => new { aProp.Name, PropType = Nullable.GetUnderlyingType(aProp.PropertyType) ?? aProp.PropertyType }).ToList();
                 var targetProps = aTarget.GetType().
                     GetProperties(
                         BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                        .Cast<PropertyInfo>()
                         .Where(aProp => aProp.CanWrite)
                         .Select(aProp => new { aProp.Name, PropType = Nullable.GetUnderlyingType(aProp.PropertyType) ?? aProp.PropertyType })
                          .ToList();
@@ -84,8 +82,7 @@ namespace AlvoDex.LogoApp.Common
 
         public static string LoadImage(Icon icon)
         {
-            var imageBase64 = ImageToBase64(IconToBytes(icon));
-            return imageBase64;
+            return ImageToBase64(IconToBytes(icon));
         }
 
         public static string ImageToBase64(byte[] imageBytes)

@@ -7,7 +7,6 @@ using AlvoDex.Integration.LogoIntegration.Abstract;
 using AlvoDex.LogoApp.Models;
 using AlvoDex.Model;
 using AlvoDex.Model.Enum;
-using AlvoDex.Model.Results;
 
 namespace AlvoDex.Integration.LogoIntegration.Concrete
 {
@@ -114,7 +113,7 @@ namespace AlvoDex.Integration.LogoIntegration.Concrete
 
                     // Every payment is reported with its orderId, whether booking succeeded or
                     // not.
-                    IResult updPosApi = CreditCardOperations.updateIntegrationFromApi(postModel.orderId, accessToken, serviceUrl, isSuccessIntegration, dataReference, dbErrorDesc, errorCode, errorDesc, dataReference);
+                    CreditCardOperations.updateIntegrationFromApi(postModel.orderId, accessToken, serviceUrl, isSuccessIntegration, dataReference, dbErrorDesc, errorCode, errorDesc, dataReference);
                     resultModels.Add(new IntegrationResultModel { ErrorCode = errorCode, ErrorDesc = errorDesc + " " + dbErrorDesc, IsSuccess = isSuccessIntegration, ReturnResult = dataReference, DocumentId = dataReference });
                     LoggerManager.ErrorLog(errorCode + errorDesc + " " + dbErrorDesc, null);
                 }

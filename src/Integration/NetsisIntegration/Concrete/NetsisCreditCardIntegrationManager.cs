@@ -55,7 +55,7 @@ namespace AlvoDex.Integration.NetsisIntegration.Concrete
                     try
                     {
                         //Döviz ise
-                        string decimalSeparator = System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
+                        string decimalSeparator = CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
                         // Both ',' and '.' become the current culture's decimal separator, so the
                         // amount must carry no thousands separator: "12.50" and "12,50" both parse
                         // as 12.5.
@@ -74,8 +74,7 @@ namespace AlvoDex.Integration.NetsisIntegration.Concrete
                             }
                             else
                             {
-                                var exchange = Convert.ToDouble(exchangeRateResult.Data);
-                                decimal exchangeRate = Convert.ToDecimal(exchange);
+                                decimal exchangeRate = Convert.ToDecimal(Convert.ToDouble(exchangeRateResult.Data));
                                 // Rates above 1 divide and others multiply: 1000 at rate 25 gives
                                 // 40, and 1000 at rate 0.04 also gives 40.
                                 if (exchangeRate > 1)
@@ -234,7 +233,7 @@ namespace AlvoDex.Integration.NetsisIntegration.Concrete
 
                     // Every payment is reported with its orderId, whether booking succeeded or
                     // not.
-                    IResult updPosApi = CreditCardOperations.updateIntegrationFromApi(postModel.orderId, accessToken, serviceUrl, isSuccessIntegration, erpFisNo, returnResult, docNo, errorDesc, "");
+                    CreditCardOperations.updateIntegrationFromApi(postModel.orderId, accessToken, serviceUrl, isSuccessIntegration, erpFisNo, returnResult, docNo, errorDesc, "");
                     resultModels.Add(new IntegrationResultModel { ErrorCode = docNo, ErrorDesc = errorDesc + " " + returnResult, IsSuccess = isSuccessIntegration, ReturnResult = erpFisNo, DocumentId = dekontNo.ToString() });
                     // Logged for every payment, including successful ones, where the text is just
                     // a space.
